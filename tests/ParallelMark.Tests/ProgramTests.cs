@@ -43,25 +43,22 @@ namespace ParallelMark.Tests
             {
                 process.OutputDataReceived += (sender, e) => { lock (output) { output.AppendLine(e.Data); } };
                 process.BeginOutputReadLine();
+                process.StandardInput.AutoFlush = true;
 
                 WaitFor(output, "Press q to quit", 1);
                 Assert.Equal(1, Count(output, ".NET Parallel computation benchmark"));
                 process.StandardInput.Write('x');
-                process.StandardInput.Flush();
                 WaitFor(output, "Press q to quit", 2);
 
                 process.StandardInput.Write('e');
-                process.StandardInput.Flush();
                 WaitFor(output, "Press any key to continue", 1);
                 Assert.Equal(1, Count(output, "Running 10 Quicksort tests..."));
                 Assert.Equal(10, Count(output, "Test #"));
                 Assert.Equal(1, Count(output, "Average result"));
 
                 process.StandardInput.Write(' ');
-                process.StandardInput.Flush();
                 WaitFor(output, "Press q to quit", 3);
                 process.StandardInput.Write('q');
-                process.StandardInput.Flush();
 
                 Assert.True(process.WaitForExit(30000), "The program did not quit on q");
                 Assert.Equal(0, process.ExitCode);
