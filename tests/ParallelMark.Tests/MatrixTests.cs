@@ -6,6 +6,11 @@ namespace ParallelMark.Tests
 {
     public class MatrixTests
     {
+        public static TheoryData<string> Methods = new TheoryData<string>
+        {
+            "MultiplyLinear", "MultiplyThreads", "MultiplyFXDo", "MultiplyFXFor", "MultiplyThreadPool"
+        };
+
         private static Matrix Run(string method, Matrix m1, Matrix m2)
         {
             switch (method)
@@ -60,22 +65,14 @@ namespace ParallelMark.Tests
 
         // Three rows split into halves of one and two rows.
         [Theory]
-        [InlineData("MultiplyLinear")]
-        [InlineData("MultiplyThreads")]
-        [InlineData("MultiplyFXDo")]
-        [InlineData("MultiplyFXFor")]
-        [InlineData("MultiplyThreadPool")]
+        [MemberData(nameof(Methods))]
         public void MultipliesOddSizedMatrices(string method)
         {
             AssertProduct(Run(method, Left(), Right()));
         }
 
         [Theory]
-        [InlineData("MultiplyLinear")]
-        [InlineData("MultiplyThreads")]
-        [InlineData("MultiplyFXDo")]
-        [InlineData("MultiplyFXFor")]
-        [InlineData("MultiplyThreadPool")]
+        [MemberData(nameof(Methods))]
         public void MismatchedSizesThrow(string method)
         {
             Exception e = Assert.Throws<Exception>(() => Run(method, new Matrix(2), new Matrix(3)));
